@@ -1,0 +1,50 @@
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+
+namespace PostInstaller
+{
+    public static class Services
+    {
+        private static string GetDisplayName(string svcName)
+        {
+            if (svcName == String.Empty) return String.Empty;
+
+            // The name becomes the last segment of the key path under Services. The cast expects
+            // the DisplayName value to be a string or null.
+            string displayName = (string)registry.Read(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\{0}".F(svcName), "DisplayName");
+
+            return displayName;
+        }
+        private static string GetDescriptionName(string svcName)
+        {
+            if (svcName == String.Empty) return String.Empty;
+
+            string displayName = (string)registry.Read(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\{0}".F(svcName), "Description");
+            return displayName;
+        }
+
+
+
+
+        private static string GetImagePath(string svcName)
+        {
+            if (svcName == String.Empty) return String.Empty;
+
+            // Returns the stored value as it stands, without parsing or unquoting the path.
+            string displayName = (string)registry.Read(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\{0}".F(svcName), "ImagePath");
+            return displayName;
+        }
+
+        public static bool HaveService(string service)
+        {
+            // An empty name returns String.Empty rather than null, so HaveService reports true for
+            // it. Only a null display name counts as not installed.
+            string displayName = GetDisplayName(service);
+            if (displayName == null)    // Service entry is missing, most definately is not installed
+                return false;
+            else
+                return true;
+        }
+    }
+}
