@@ -181,6 +181,9 @@ namespace PostInstaller
 
         private void Form1_Shown(object sender, EventArgs e)
         {
+            if (dependsOnService && !haveservice)
+                return;
+
             progressBar1.Visible = true;
 
             for (int i = 0; i < pre_reg_count; i++)

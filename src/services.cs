@@ -38,10 +38,10 @@ namespace PostInstaller
 
         public static bool HaveService(string service)
         {
-            // An empty name returns String.Empty rather than null, so HaveService reports true for
-            // it. Only a null display name counts as not installed.
+            // An empty name gives String.Empty, and so does a missing entry under Mono, whose
+            // Registry.GetValue hands back the default where Windows gives null.
             string displayName = GetDisplayName(service);
-            if (displayName == null)    // Service entry is missing, most definately is not installed
+            if (String.IsNullOrEmpty(displayName))    // Service entry is missing, most definately is not installed
                 return false;
             else
                 return true;
