@@ -11,8 +11,7 @@ namespace PostInstaller.Tests
         {
             using (PackageRun run = new PackageRun())
             {
-                int code = run.Execute("[INFO]\nMIRROR=" + run.Mirror + "\nURL=http://##MIRROR##/setup.exe?t=##UNIXTIME##\nDL_TARGET=" + run.Target
-                    + "\nINSTALLER=INNO2\nARGS=/NORESTART /EXITCODE=7\n");
+                int code = run.Execute(run.Info + "INSTALLER=INNO2\nARGS=/NORESTART /EXITCODE=7\n");
 
                 Assert.Equal(7, code);
                 Assert.Equal("/VERYSILENT /NORESTART /EXITCODE=7", File.ReadAllText(run.Target + ".log").Trim());

@@ -51,7 +51,7 @@ namespace PostInstaller.Tests
         /// <summary>An [INFO] section that downloads the stand-in to Target; more INFO keys may follow.</summary>
         public string Info
         {
-            get { return "[INFO]\nMIRROR=" + Mirror + "\nURL=http://##MIRROR##/setup.exe\nDL_TARGET=" + Target + "\n"; }
+            get { return "[INFO]\nMIRROR=" + Mirror + "\nURL=http://##MIRROR##/setup.exe?t=##UNIXTIME##\nDL_TARGET=" + Target + "\n"; }
         }
 
         /// <summary>Writes a string value to HKEY_LOCAL_MACHINE at once, so that the program sees it.</summary>
