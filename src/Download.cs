@@ -81,7 +81,10 @@ namespace PostInstaller
         /// <param name="e"></param>
         private void Wc_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
-            OnDownloadFinish();
+            if (e.Error != null || e.Cancelled)
+                Application.Exit();
+            else
+                OnDownloadFinish();
         }
 
         /// <summary>
@@ -99,7 +102,7 @@ namespace PostInstaller
         /// </summary>
         public void Dispose()
         {
-            wc.Dispose();
+            wc?.Dispose();
         }
 
         /// <summary>
@@ -140,8 +143,8 @@ namespace PostInstaller
             e.percent = percent;
             double mb1, mb2;
 
-            mb1 = haveBytes / 1024;
-            mb2 = toLoad / 1024;
+            mb1 = haveBytes / 1024.0;
+            mb2 = toLoad / 1024.0;
 
             e.Message = Exts.F("Download: {0} ({1} KB/ {2} KB)", target, Math.Round(mb1, 2), Math.Round(mb2, 2));
 

@@ -65,6 +65,7 @@ namespace PostInstaller
                     _dir = "Out";
                     break;
                 case Direction.Both:
+                    AddRule(name, app, Direction.Inbound, action, protocol, profile);
                     _dir = "Out";
                     break;
                 default:

@@ -190,7 +190,7 @@ namespace PostInstaller
             {
                 String[] values = ini.WertLesen("PRE_REGISTRY", Exts.F("key{0}", i)).Split('|');
 
-                if (values.Length == 0)
+                if (values.Length < 4)
                     continue;
 
                 String key = values[0];
@@ -234,8 +234,9 @@ namespace PostInstaller
         {
             Download dl = new Download(file, url);
 
-            dl.DownloadFinish += new Download.DownloadFinishEventHandler(Dl_DownloadFinish);
-            dl.DownloadProgress += new Download.DownloadProcessEventHandler(Dl_DownloadProgress);
+            // Die Ereignisse kommen aus einem Thread des Pools: im UI-Thread ausführen
+            dl.DownloadFinish += (s, a) => BeginInvoke(new Download.DownloadFinishEventHandler(Dl_DownloadFinish), s, a);
+            dl.DownloadProgress += (s, a) => BeginInvoke(new Download.DownloadProcessEventHandler(Dl_DownloadProgress), s, a);
 
             dl.Start();
         }
@@ -450,7 +451,7 @@ namespace PostInstaller
             {
                 String[] values = ini.WertLesen("POST_REGISTRY", Exts.F("key{0}", i)).Split('|');
 
-                if (values.Length == 0)
+                if (values.Length < 4)
                     continue;
 
                 String key = values[0];
@@ -466,6 +467,11 @@ namespace PostInstaller
                 if (values[3] == "DWORD")
                 {
                     type = Microsoft.Win32.RegistryValueKind.DWord;
+                }
+
+                if (values[3] == "QWORD")
+                {
+                    type = Microsoft.Win32.RegistryValueKind.QWord;
                 }
 
                 label2.Text = Exts.F("Schreibe Wert {0} für \"{1}\" schreiben... ", value, name);

@@ -23,14 +23,20 @@ namespace PostInstaller
         public process(string file, string args, bool delete = true, Exts.Installer setuptype = Exts.Installer.Unknown)
         {
             if (String.IsNullOrEmpty(file))
+            {
                 Application.Exit();
+                return;
+            }
 
             String tpfile = file.ToLowerInvariant();
 
             if (tpfile.EndsWith(".exe") || tpfile.EndsWith(".msi"))
             {
                 if (!File.Exists(tpfile))
+                {
                     Application.Exit();
+                    return;
+                }
 
                 filename = tpfile;
                 arguments = args;
@@ -48,6 +54,9 @@ namespace PostInstaller
         /// </summary>
         public void Start()
         {
+            if (prc == null)
+                return;
+
             prc.Start();
             prc.WaitForExit();
 
@@ -64,7 +73,7 @@ namespace PostInstaller
         /// </summary>
         public void Dispose()
         {
-            prc.Dispose();
+            prc?.Dispose();
         }
     }
 }

@@ -84,10 +84,12 @@ namespace PostInstaller.Tests
                 string source = Path.Combine(run.Dir, "quelle.txt");
                 File.WriteAllText(source, "Inhalt");
 
-                run.Execute(run.Info + "REGISTRY_POST_COUNT=1\nFILES_TO_COPY=1\n[POST_REGISTRY]\nkey0=" + run.Key + "|Nachher|fertig|STRING\n[FILECOPY]\nFILE0="
-                    + source + "|" + source + ".kopie\n[QOS]\npolicy0=" + name + ";app.exe;46;*;*\n[FW]\nrule0=" + name + ";c:\\app\\app.exe;Block;In\n");
+                run.Execute(run.Info + "REGISTRY_POST_COUNT=2\nFILES_TO_COPY=1\n[POST_REGISTRY]\nkey0=" + run.Key + "|Nachher|fertig|STRING\nkey1=" + run.Key
+                    + "|Gross|5000000000|QWORD\n[FILECOPY]\nFILE0=" + source + "|" + source + ".kopie\n[QOS]\npolicy0=" + name + ";app.exe;46;*;*\n[FW]\nrule0="
+                    + name + ";c:\\app\\app.exe;Block;In\nrule1=" + name + "-beide;c:\\app\\app.exe;Allow;Both\n");
 
                 Assert.Equal("fertig", Registry.GetValue(run.Key, "Nachher", null));
+                Assert.Equal(5000000000L, Registry.GetValue(run.Key, "Gross", null));
                 Assert.Equal("Inhalt", File.ReadAllText(source + ".kopie"));
 
                 string qos = @"HKEY_LOCAL_MACHINE\SOFTWARE\Policies\Microsoft\Windows\QoS\" + name;
@@ -98,7 +100,23 @@ namespace PostInstaller.Tests
                 {
                     string rule = rules.GetValueNames().Select(value => (string)rules.GetValue(value)).Single(value => value.EndsWith("|Name=" + name + "|"));
                     Assert.Equal(@"v2.25|Action=Block|Active=TRUE|Dir=In|App=c:\app\app.exe|Name=" + name + "|", rule);
+                    Assert.Equal(new[] { "Dir=In", "Dir=Out" }, rules.GetValueNames().Select(value => (string)rules.GetValue(value))
+                        .Where(value => value.EndsWith("|Name=" + name + "-beide|")).Select(value => value.Split('|')[3]).OrderBy(value => value));
                 }
+            }
+        }
+
+        [Fact]
+        public void FailedDownloadInstallsNothingAndEnds()
+        {
+            using (PackageRun run = new PackageRun())
+            {
+                run.Execute("[INFO]\nURL=http://" + run.Mirror + "/fehlt.exe\nDL_TARGET=" + run.Target + "\nREGISTRY_POST_COUNT=1\n[POST_REGISTRY]\nkey0="
+                    + run.Key + "|Nachher|fertig|STRING\n");
+
+                Assert.Single(run.Requests);
+                Assert.False(File.Exists(run.Target + ".log"));
+                Assert.Null(Registry.GetValue(run.Key, "Nachher", null));
             }
         }
 

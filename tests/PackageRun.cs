@@ -14,7 +14,7 @@ namespace PostInstaller.Tests
 {
     /// <summary>
     /// Runs PostInstaller.exe under mono as a user would: a package INI in a new temporary folder
-    /// (lower case, the working folder too), and the stand-in installer served from 127.0.0.1.
+    /// (lower case, the working folder too), and the stand-in installer served from 127.0.0.1 (404 for /fehlt…).
     /// </summary>
     public sealed class PackageRun : IDisposable
     {
@@ -80,9 +80,17 @@ namespace PostInstaller.Tests
             lock (Requests)
                 Requests.Add(context.Request.RawUrl);
 
-            byte[] stub = File.ReadAllBytes(Path.Combine(Bin, "SetupStub.exe"));
-            context.Response.ContentLength64 = stub.Length;
-            context.Response.OutputStream.Write(stub, 0, stub.Length);
+            if (context.Request.RawUrl.StartsWith("/fehlt"))
+            {
+                context.Response.StatusCode = 404;
+            }
+            else
+            {
+                byte[] stub = File.ReadAllBytes(Path.Combine(Bin, "SetupStub.exe"));
+                context.Response.ContentLength64 = stub.Length;
+                context.Response.OutputStream.Write(stub, 0, stub.Length);
+            }
+
             context.Response.Close();
             listener.BeginGetContext(Serve, null);
         }
