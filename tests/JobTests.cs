@@ -98,10 +98,10 @@ namespace PostInstaller.Tests
 
                 using (RegistryKey rules = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\SharedAccess\Parameters\FirewallPolicy\FirewallRules"))
                 {
-                    string rule = rules.GetValueNames().Select(value => (string)rules.GetValue(value)).Single(value => value.EndsWith("|Name=" + name + "|"));
+                    string[] all = rules.GetValueNames().Select(value => (string)rules.GetValue(value)).ToArray();
+                    string rule = all.Single(value => value.EndsWith("|Name=" + name + "|"));
                     Assert.Equal(@"v2.25|Action=Block|Active=TRUE|Dir=In|App=c:\app\app.exe|Name=" + name + "|", rule);
-                    Assert.Equal(new[] { "Dir=In", "Dir=Out" }, rules.GetValueNames().Select(value => (string)rules.GetValue(value))
-                        .Where(value => value.EndsWith("|Name=" + name + "-beide|")).Select(value => value.Split('|')[3]).OrderBy(value => value));
+                    Assert.Equal(new[] { "Dir=In", "Dir=Out" }, all.Where(value => value.EndsWith("|Name=" + name + "-beide|")).Select(value => value.Split('|')[3]).OrderBy(value => value));
                 }
             }
         }
