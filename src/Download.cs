@@ -50,12 +50,12 @@ namespace PostInstaller
         /// </summary>
         /// <param name="source"></param>
         /// <param name="e"></param>
-        public delegate void DownloadProcessEventHandler(Object source, DownloadProgressEventArgs e);
+        public delegate void DownloadProgressEventHandler(Object source, DownloadProgressEventArgs e);
 
         /// <summary>
         /// Call Download changed
         /// </summary>
-        public event DownloadProcessEventHandler DownloadProgress;
+        public event DownloadProgressEventHandler DownloadProgress;
 
         /// <summary>
         /// Construct an new class
@@ -141,12 +141,12 @@ namespace PostInstaller
             DownloadProgressEventArgs e = new DownloadProgressEventArgs();
 
             e.percent = percent;
-            double mb1, mb2;
+            double haveKb, toLoadKb;
 
-            mb1 = haveBytes / 1024.0;
-            mb2 = toLoad / 1024.0;
+            haveKb = haveBytes / 1024.0;
+            toLoadKb = toLoad / 1024.0;
 
-            e.Message = Exts.F("Download: {0} ({1} KB/ {2} KB)", target, Math.Round(mb1, 2), Math.Round(mb2, 2));
+            e.Message = Exts.F("Download: {0} ({1} KB/ {2} KB)", target, Math.Round(haveKb, 2), Math.Round(toLoadKb, 2));
 
             DownloadProgress?.Invoke(this, e);
         }

@@ -236,7 +236,7 @@ namespace PostInstaller
 
             // Die Ereignisse kommen aus einem Thread des Pools: im UI-Thread ausführen
             dl.DownloadFinish += (s, a) => BeginInvoke(new Download.DownloadFinishEventHandler(Dl_DownloadFinish), s, a);
-            dl.DownloadProgress += (s, a) => BeginInvoke(new Download.DownloadProcessEventHandler(Dl_DownloadProgress), s, a);
+            dl.DownloadProgress += (s, a) => BeginInvoke(new Download.DownloadProgressEventHandler(Dl_DownloadProgress), s, a);
 
             dl.Start();
         }
