@@ -20,8 +20,8 @@ namespace PostInstaller
         {
             if (svcName == String.Empty) return String.Empty;
 
-            string displayName = (string)registry.Read(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\{0}".F(svcName), "Description");
-            return displayName;
+            string description = (string)registry.Read(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\{0}".F(svcName), "Description");
+            return description;
         }
 
 
@@ -32,8 +32,8 @@ namespace PostInstaller
             if (svcName == String.Empty) return String.Empty;
 
             // Returns the stored value as it stands, without parsing or unquoting the path.
-            string displayName = (string)registry.Read(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\{0}".F(svcName), "ImagePath");
-            return displayName;
+            string imagePath = (string)registry.Read(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\{0}".F(svcName), "ImagePath");
+            return imagePath;
         }
 
         public static bool HaveService(string service)
