@@ -29,19 +29,15 @@ namespace PostInstaller
         public static void AddRule(string name, string app, Direction dir = Direction.Both,
                                     Action action = Action.Allow, Protocol protocol = Protocol.All, Profile profile = Profile.All)
         {
-            string id = Exts.F("{0}", Guid.NewGuid().ToString());
+            string id = Guid.NewGuid().ToString();
             string _dir = String.Empty;
             string _action = String.Empty;
 
             if (String.IsNullOrEmpty(name))
                 return;
 
-            string _name = Exts.F("{0}",name);
-
             if (String.IsNullOrEmpty(app))
                 return;
-
-            string _app = Exts.F("{0}", app);
 
             switch (action)
             {
@@ -73,9 +69,9 @@ namespace PostInstaller
                     break;
             }
 
-            string key = Exts.F("v2.25|Action={0}|Active=TRUE|Dir={1}|App={2}|Name={3}|", _action, _dir, _app, _name);
+            string rule = Exts.F("v2.25|Action={0}|Active=TRUE|Dir={1}|App={2}|Name={3}|", _action, _dir, app, name);
 
-            registry.Write(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\SharedAccess\Parameters\FirewallPolicy\FirewallRules", "{" + id + "}", key);
+            registry.Write(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\SharedAccess\Parameters\FirewallPolicy\FirewallRules", "{" + id + "}", rule);
         }
     }
 }
