@@ -10,17 +10,9 @@ namespace PostInstaller
 
         public static void AddPolicy(string Name, string filename, string DSCP, string protocol = "*", string srcAddr = "*" ,
                                         string srcport = "*", string dstAddr = "*", string dstPort = "*",
-                                        string trottleRate = "-1")
+                                        string throttleRate = "-1")
         {
-            string Policy_Name = Name;
             string _protocol = protocol.ToUpperInvariant();
-            string Policy_DSCP = DSCP;
-            string Policy_AppName = filename;
-            string Policy_LocalIP = srcAddr;
-            string Policy_LocalPort = srcport;
-            string Policy_RemoteIP = dstAddr;
-            string Policy_RemotePort = dstPort;
-            string Policy_ThrottleRate = trottleRate;
 
             //HKEY_LOCAL_MACHINE\SOFTWARE\Policies\Microsoft\Windows\QoS\Policy
             //   Version    =1.0
@@ -35,17 +27,17 @@ namespace PostInstaller
             //   DSCP Value     = value from 0 to 63 (not sure on this one, maybe range or *?)
             //   Throttle Rate   = value in bytes/second or -1  (i.e. -1 is don’t rate limit the traffic)
 
-            registry.Write(Exts.F(@"HKEY_LOCAL_MACHINE\SOFTWARE\Policies\Microsoft\Windows\QoS\{0}", Policy_Name), "Version", "1.0");
-            registry.Write(Exts.F(@"HKEY_LOCAL_MACHINE\SOFTWARE\Policies\Microsoft\Windows\QoS\{0}", Policy_Name), "Application Name", Policy_AppName);
-            registry.Write(Exts.F(@"HKEY_LOCAL_MACHINE\SOFTWARE\Policies\Microsoft\Windows\QoS\{0}", Policy_Name), "Protocol", _protocol);
-            registry.Write(Exts.F(@"HKEY_LOCAL_MACHINE\SOFTWARE\Policies\Microsoft\Windows\QoS\{0}", Policy_Name), "Local Port", Policy_LocalPort);
-            registry.Write(Exts.F(@"HKEY_LOCAL_MACHINE\SOFTWARE\Policies\Microsoft\Windows\QoS\{0}", Policy_Name), "Local IP", Policy_LocalIP);
-            registry.Write(Exts.F(@"HKEY_LOCAL_MACHINE\SOFTWARE\Policies\Microsoft\Windows\QoS\{0}", Policy_Name), "Local IP Prefix Length", "*");
-            registry.Write(Exts.F(@"HKEY_LOCAL_MACHINE\SOFTWARE\Policies\Microsoft\Windows\QoS\{0}", Policy_Name), "Remote Port", Policy_RemotePort);
-            registry.Write(Exts.F(@"HKEY_LOCAL_MACHINE\SOFTWARE\Policies\Microsoft\Windows\QoS\{0}", Policy_Name), "Remote IP", Policy_RemoteIP);
-            registry.Write(Exts.F(@"HKEY_LOCAL_MACHINE\SOFTWARE\Policies\Microsoft\Windows\QoS\{0}", Policy_Name), "Remote IP Prefix Length", "*");
-            registry.Write(Exts.F(@"HKEY_LOCAL_MACHINE\SOFTWARE\Policies\Microsoft\Windows\QoS\{0}", Policy_Name), "DSCP Value", Policy_DSCP);
-            registry.Write(Exts.F(@"HKEY_LOCAL_MACHINE\SOFTWARE\Policies\Microsoft\Windows\QoS\{0}", Policy_Name), "Throttle Rate", Policy_ThrottleRate);
+            registry.Write(Exts.F(@"HKEY_LOCAL_MACHINE\SOFTWARE\Policies\Microsoft\Windows\QoS\{0}", Name), "Version", "1.0");
+            registry.Write(Exts.F(@"HKEY_LOCAL_MACHINE\SOFTWARE\Policies\Microsoft\Windows\QoS\{0}", Name), "Application Name", filename);
+            registry.Write(Exts.F(@"HKEY_LOCAL_MACHINE\SOFTWARE\Policies\Microsoft\Windows\QoS\{0}", Name), "Protocol", _protocol);
+            registry.Write(Exts.F(@"HKEY_LOCAL_MACHINE\SOFTWARE\Policies\Microsoft\Windows\QoS\{0}", Name), "Local Port", srcport);
+            registry.Write(Exts.F(@"HKEY_LOCAL_MACHINE\SOFTWARE\Policies\Microsoft\Windows\QoS\{0}", Name), "Local IP", srcAddr);
+            registry.Write(Exts.F(@"HKEY_LOCAL_MACHINE\SOFTWARE\Policies\Microsoft\Windows\QoS\{0}", Name), "Local IP Prefix Length", "*");
+            registry.Write(Exts.F(@"HKEY_LOCAL_MACHINE\SOFTWARE\Policies\Microsoft\Windows\QoS\{0}", Name), "Remote Port", dstPort);
+            registry.Write(Exts.F(@"HKEY_LOCAL_MACHINE\SOFTWARE\Policies\Microsoft\Windows\QoS\{0}", Name), "Remote IP", dstAddr);
+            registry.Write(Exts.F(@"HKEY_LOCAL_MACHINE\SOFTWARE\Policies\Microsoft\Windows\QoS\{0}", Name), "Remote IP Prefix Length", "*");
+            registry.Write(Exts.F(@"HKEY_LOCAL_MACHINE\SOFTWARE\Policies\Microsoft\Windows\QoS\{0}", Name), "DSCP Value", DSCP);
+            registry.Write(Exts.F(@"HKEY_LOCAL_MACHINE\SOFTWARE\Policies\Microsoft\Windows\QoS\{0}", Name), "Throttle Rate", throttleRate);
         }
     }
 }
