@@ -284,7 +284,7 @@ namespace PostInstaller
         private void Prc_bgw_DoWork(object sender, DoWorkEventArgs e)
         {
             Exts.Installer setuptype = Exts.Installer.Unknown;
-            String tmp = args;
+            String arguments = args;
 
             // Detect Msi packages
             if (file.ToLowerInvariant().EndsWith(".msi".ToLowerInvariant()))
@@ -292,9 +292,9 @@ namespace PostInstaller
                 setuptype = Exts.Installer.WindowsInstaller;
 
                 if (args == null)
-                    tmp = "/quiet /norestart";
+                    arguments = "/quiet /norestart";
                 else
-                    tmp = Exts.F("/quiet /norestart {0}", args);
+                    arguments = Exts.F("/quiet /norestart {0}", args);
             }
             else
             {
@@ -303,9 +303,9 @@ namespace PostInstaller
                     setuptype = Exts.Installer.Nullsoft;
 
                     if (args == null)
-                        tmp = "/S";
+                        arguments = "/S";
                     else
-                        tmp = Exts.F("/S {0}", args);
+                        arguments = Exts.F("/S {0}", args);
                 }
 
                 if (installer == "INSTALLAWARE")
@@ -313,12 +313,12 @@ namespace PostInstaller
                     setuptype = Exts.Installer.InstallAware;
 
                     if (args == null)
-                        tmp = "/quiet";
+                        arguments = "/quiet";
                     else
                     {
                         if (!String.IsNullOrEmpty(targetDir))
-                            tmp = Exts.F("/quiet {0} \"TARGETDIR={1}\"", args, targetDir);
-                        else tmp = Exts.F("/quiet {0}", args);
+                            arguments = Exts.F("/quiet {0} \"TARGETDIR={1}\"", args, targetDir);
+                        else arguments = Exts.F("/quiet {0}", args);
                     }
                 }
 
@@ -326,21 +326,21 @@ namespace PostInstaller
                 {
                     setuptype = Exts.Installer.InstallshieldEXE;
 
-                    tmp = "/s";
+                    arguments = "/s";
                 }
 
                 if (installer == "ISMSI")
                 {
                     setuptype = Exts.Installer.InstallshieldMSI;
 
-                    tmp = Exts.F("/s /v\"/quiet /norestart {0}\"", args);
+                    arguments = Exts.F("/s /v\"/quiet /norestart {0}\"", args);
                 }
 
                 if (installer == "ISMSI2")
                 {
                     setuptype = Exts.Installer.InstallshieldMSI;
 
-                    tmp = Exts.F("/s /V\"/quiet /norestart {0}\"", args);
+                    arguments = Exts.F("/s /V\"/quiet /norestart {0}\"", args);
                 }
 
                 if (installer == "INNO")
@@ -348,9 +348,9 @@ namespace PostInstaller
                     setuptype = Exts.Installer.Innosetup;
 
                     if (args == null)
-                        tmp = "/silent";
+                        arguments = "/silent";
                     else
-                        tmp = Exts.F("/silent {0}", args);
+                        arguments = Exts.F("/silent {0}", args);
                 }
 
                 if (installer == "INNO3")
@@ -358,9 +358,9 @@ namespace PostInstaller
                     setuptype = Exts.Installer.Innosetup3;
 
                     if (args == null)
-                        tmp = "/SILENT";
+                        arguments = "/SILENT";
                     else
-                        tmp = Exts.F("/SILENT {0}", args);
+                        arguments = Exts.F("/SILENT {0}", args);
                 }
 
                 if (installer == "INNO2")
@@ -368,9 +368,9 @@ namespace PostInstaller
                     setuptype = Exts.Installer.Innosetup2;
 
                     if (args == null)
-                        tmp = "/VERYSILENT";
+                        arguments = "/VERYSILENT";
                     else
-                        tmp = Exts.F("/VERYSILENT {0}", args);
+                        arguments = Exts.F("/VERYSILENT {0}", args);
                 }
 
                 if (installer == "MSPACKAGE")
@@ -378,9 +378,9 @@ namespace PostInstaller
                     setuptype = Exts.Installer.MicrosoftSFX;
 
                     if (args == null)
-                        tmp = "/Q";
+                        arguments = "/Q";
                     else
-                        tmp = Exts.F("/Q {0}", args);
+                        arguments = Exts.F("/Q {0}", args);
                 }
 
                 if (installer == "MSIEXEC")
@@ -388,9 +388,9 @@ namespace PostInstaller
                     setuptype = Exts.Installer.WindowsInstaller;
 
                     if (args == null)
-                        tmp = "/quiet /norestart";
+                        arguments = "/quiet /norestart";
                     else
-                        tmp = Exts.F("/quiet /norestart {0}", args);
+                        arguments = Exts.F("/quiet /norestart {0}", args);
                 }
 
                 if (installer == "WINRARSFX")
@@ -401,7 +401,7 @@ namespace PostInstaller
                 if (installer == "UNKNOWN")
                 {
                     setuptype = Exts.Installer.Unknown;
-                    tmp = args;
+                    arguments = args;
                 }
 
                 if (installer == "WINZIP")
@@ -412,11 +412,11 @@ namespace PostInstaller
                 if (installer == null)
                 {
                     setuptype = Exts.Installer.Unknown;
-                    tmp = args;
+                    arguments = args;
                 }
             }
 
-            prc = new process(file, tmp, delete, setuptype);
+            prc = new process(file, arguments, delete, setuptype);
             prc.Start();
         }
 
