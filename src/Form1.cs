@@ -62,7 +62,7 @@ namespace PostInstaller
 
                 DateTime date = new DateTime(1970, 1, 1, 0, 0, 0);
 
-                System.TimeSpan diff = DateTime.UtcNow.ToUniversalTime() - date;
+                TimeSpan diff = DateTime.UtcNow - date;
                 Double unixtime = diff.TotalSeconds;
 
                 url = ini.WertLesen("INFO", "URL").Replace("##MIRROR##", mirror).Replace("##UNIXTIME##", Exts.F("{0}", unixtime));
@@ -287,7 +287,7 @@ namespace PostInstaller
             String arguments = args;
 
             // Detect Msi packages
-            if (file.ToLowerInvariant().EndsWith(".msi".ToLowerInvariant()))
+            if (file.ToLowerInvariant().EndsWith(".msi"))
             {
                 setuptype = Exts.Installer.WindowsInstaller;
 
